@@ -38,9 +38,22 @@ unsafe partial class Module1
         return self;
     }
 
+    internal static PrivateDavLib.PNet* emv(PrivateDavLib.PNet* self)
+    {
+        *(int*)self = -1;
+        return self;
+    }
+
     internal static CRuntimeClass* emz()
     {
         return exv();
+    }
+
+    internal static CALARMSCRA* enb(CALARMSCRA* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
     }
 
     /// <summary>
@@ -81,6 +94,13 @@ unsafe partial class Module1
     internal static CRuntimeClass* enl()
     {
         return exv();
+    }
+
+    internal static CALARMSOPEN* enn(CALARMSOPEN* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
     }
 
     /// <summary>
@@ -140,6 +160,14 @@ unsafe partial class Module1
         *(int*)((byte*)self + 4) = 0;
         *(int*)self = unchecked((int)eoq(self, 0, 0));
         return self;
+    }
+
+    internal static std.er* eoq(std.es* self, int _Next, int _Prev)
+    {
+        std.er* node = eor((std.et*)self, 1);
+        *(int*)node = _Next == 0 ? unchecked((int)node) : _Next;
+        *(int*)((byte*)node + 4) = _Next == 0 ? unchecked((int)node) : _Prev;
+        return node;
     }
 
     /// <summary>
@@ -214,9 +242,23 @@ unsafe partial class Module1
         return exv();
     }
 
+    internal static CCAMERASCRA* epc(CCAMERASCRA* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
+    }
+
     internal static CRuntimeClass* eph()
     {
         return exv();
+    }
+
+    internal static CCOMMANDLOG* epj(CCOMMANDLOG* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
     }
 
     /// <summary>
@@ -345,6 +387,36 @@ unsafe partial class Module1
         delete(*(void**)self, 160);
     }
 
+    internal static void eqn(std.fd* self)
+    {
+        std.fh* head = *(std.fh**)self;
+        std.fh* node = *(std.fh**)head;
+        *(int*)head = unchecked((int)head);
+        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(int*)((byte*)self + 4) = 0;
+        while (node != head)
+        {
+            std.fh* next = *(std.fh**)node;
+            eqq((std.ff*)self, node);
+            node = next;
+        }
+    }
+
+    internal static void eqo(std.fa* self)
+    {
+        std.fk* head = *(std.fk**)self;
+        std.fk* node = *(std.fk**)head;
+        *(int*)head = unchecked((int)head);
+        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(int*)((byte*)self + 4) = 0;
+        while (node != head)
+        {
+            std.fk* next = *(std.fk**)node;
+            eqs((std.fg*)self, node);
+            node = next;
+        }
+    }
+
     /// <summary>
     /// Same ordering as eon: fields are zeroed before the head node is made.
     /// </summary>
@@ -381,6 +453,22 @@ unsafe partial class Module1
     {
         eux((DavAlarmsOpenTO*)((byte*)_Pnode + 8));
         delete(_Pnode, 160);
+    }
+
+    internal static std.fh* eqt(std.fi* self, int _Next, int _Prev)
+    {
+        std.fh* node = eqv((std.fj*)self, 1);
+        *(int*)node = _Next == 0 ? unchecked((int)node) : _Next;
+        *(int*)((byte*)node + 4) = _Next == 0 ? unchecked((int)node) : _Prev;
+        return node;
+    }
+
+    internal static std.fk* equ(std.fl* self, int _Next, int _Prev)
+    {
+        std.fk* node = eqx((std.fm*)self, 1);
+        *(int*)node = _Next == 0 ? unchecked((int)node) : _Next;
+        *(int*)((byte*)node + 4) = _Next == 0 ? unchecked((int)node) : _Prev;
+        return node;
     }
 
     internal static std.fh* eqv(std.fj* self, uint _Count)
@@ -611,6 +699,10 @@ unsafe partial class Module1
         }
     }
 
+    internal static void esd(DavAlarmsCRATO* self)
+    {
+    }
+
     /// <summary>
     /// DavAlarmsCRATO fields are fixed byte offsets, and a getter and setter with the same offset
     /// share a field. etb and ett both write offset 0.
@@ -773,6 +865,10 @@ unsafe partial class Module1
         return self;
     }
 
+    internal static void eux(DavAlarmsOpenTO* self)
+    {
+    }
+
     /// <summary>
     /// DavAlarmsOpenTO uses the same offsets as DavAlarmsCRATO up to 80. Its later fields sit at
     /// 120, 124, 132 and 144 rather than 124, 128, 136, 148 and 152, so the two sets of accessors
@@ -921,6 +1017,11 @@ unsafe partial class Module1
         return self;
     }
 
+    internal static void exi(DavDatabase* self)
+    {
+        delete(*(void**)self);
+    }
+
     /// <summary>
     /// Reads a one-byte flag at offset 4.
     /// </summary>
@@ -943,6 +1044,13 @@ unsafe partial class Module1
     internal static CRuntimeClass* exu()
     {
         return hah();
+    }
+
+    static readonly CRuntimeClass* exvClass = (CRuntimeClass*)calloc(1, 28);
+
+    internal static CRuntimeClass* exv()
+    {
+        return exvClass;
     }
 
     /// <summary>
@@ -1110,6 +1218,14 @@ unsafe partial class Module1
         delete(_Pnode, 120);
     }
 
+    internal static std.gz* fat(std.ha* self, int _Next, int _Prev)
+    {
+        std.gz* node = fau((std.hb*)self, 1);
+        *(int*)node = _Next == 0 ? unchecked((int)node) : _Next;
+        *(int*)((byte*)node + 4) = _Next == 0 ? unchecked((int)node) : _Prev;
+        return node;
+    }
+
     internal static std.gz* fau(std.hb* self, uint _Count)
     {
         uint size = unchecked(_Count * 120);
@@ -1132,6 +1248,10 @@ unsafe partial class Module1
             ptr = (void*)@new(size);
         }
         return (std.gz*)ptr;
+    }
+
+    internal static void faz(DavSitesTO* self)
+    {
     }
 
     /// <summary>
@@ -1314,6 +1434,27 @@ unsafe partial class Module1
     {
     }
 
+    internal static void ffa(std.hj* self)
+    {
+        std.hv* head = *(std.hv**)self;
+        ffd(self, *(std.hv**)((byte*)head + 4));
+        *(int*)head = unchecked((int)head);
+        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(int*)((byte*)head + 8) = unchecked((int)head);
+        *(int*)((byte*)self + 4) = 0;
+    }
+
+    internal static std.hv* ffc(std.hq* self)
+    {
+        std.hv* head = fff((std.hu*)self, 1);
+        *(int*)head = unchecked((int)head);
+        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(int*)((byte*)head + 8) = unchecked((int)head);
+        *((byte*)head + 12) = 1;
+        *((byte*)head + 13) = 1;
+        return head;
+    }
+
     /// <summary>
     /// Erases the tree below _Rootnode. A nonzero byte 13 marks the sentinel. The right subtree at
     /// offset 8 is erased recursively and the left chain at offset 0 by the loop, so recursion
@@ -1373,6 +1514,11 @@ unsafe partial class Module1
         delete(_Ptr, 28);
     }
 
+    internal static void ffm(std.hp* self)
+    {
+        gzd((ATL.br*)self);
+    }
+
     internal static std.ia* ffs(std.hm* self, uint _Count)
     {
         uint size = unchecked(_Count * 24);
@@ -1426,5 +1572,56 @@ unsafe partial class Module1
             while (*((byte*)node + 13) == 0);
         }
         return ptr;
+    }
+
+    internal static CSITES* fhj(CSITES* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
+    }
+
+    internal static CCOUNTERS* flf(CCOUNTERS* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
+    }
+
+    internal static CSCHEDULER* flt(CSCHEDULER* self, int db)
+    {
+        *(int*)((byte*)self + 4) = 0;
+        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        return self;
+    }
+
+    internal static void fpe(DavComm.DavSock* self)
+    {
+        if (*(int*)self != -1)
+        {
+            closesocket(*(uint*)self);
+        }
+    }
+
+    internal static int gyu(ATL.br* self, sbyte* psz)
+    {
+        return strcmp(*(sbyte**)self, psz);
+    }
+
+    internal static sbyte* gyx(ATL.bs* self)
+    {
+        return *(sbyte**)self;
+    }
+
+    internal static void gzd(ATL.br* self)
+    {
+        free(*(void**)self);
+    }
+
+    static readonly CRuntimeClass* hahClass = (CRuntimeClass*)calloc(1, 28);
+
+    internal static CRuntimeClass* hah()
+    {
+        return hahClass;
     }
 }
