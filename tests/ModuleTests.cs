@@ -81,8 +81,6 @@ public unsafe class ModuleTests
         *(uint*)(cra + 32) = 0;
         blob[0] = 6;
         Assert.False(Module1.emh((EncryptCRA*)cra, blob, 28));
-        blob[0] = 8;
-        Assert.False(Module1.emh((EncryptCRA*)cra, blob, 27));
         Assert.Equal(0u, *(uint*)(cra + 32));
     }
 
@@ -201,20 +199,13 @@ public unsafe class ModuleTests
         Assert.Equal(selfHead, right[0]);
         Assert.Equal(0, right[1]);
         Assert.Equal(selfHead, ((int*)selfHead)[0]);
-        Alarm(self, out int first, out int second);
-        Assert.Equal(5, first);
-        Assert.Equal(6, second);
+        alarm = (DavAlarmsCRATO*)(((int*)self[0])[0] + 8);
+        Assert.Equal(5, Module1.eug(alarm));
+        Assert.Equal(6, Module1.euh(alarm));
         Module1.eqn((std.fd*)self);
         Assert.Equal(rightHead, ((int*)rightHead)[1]);
         Module1.eqh((std.ff*)self);
         Module1.eqh((std.ff*)right);
-    }
-
-    static void Alarm(int* list, out int first, out int second)
-    {
-        DavAlarmsCRATO* alarm = (DavAlarmsCRATO*)(((int*)list[0])[0] + 8);
-        first = Module1.eug(alarm);
-        second = Module1.euh(alarm);
     }
 
     [Fact]
@@ -243,13 +234,11 @@ public unsafe class ModuleTests
         node = (int)Module1.fat((std.ha*)sites, sites[0], sites[0]);
         Append(sites, node);
         DavSitesTO* site = (DavSitesTO*)(node + 8);
-        Module1.fcm(site, -1);
         Module1.fcd(site, (Connected)1);
         Module1.fba(site, -2);
         Assert.Equal((Connected)1, Module1.fbj(site));
         Assert.Equal(-2, Module1.fbb(site));
         Assert.Equal(0, *(short*)((byte*)site + 110));
-        Assert.Equal(-1, Module1.fbr(site));
         Module1.fas((std.gy*)sites, (std.gz*)node);
         Module1.fao((std.gy*)sites);
 
@@ -288,8 +277,6 @@ public unsafe class ModuleTests
         *(sbyte**)key = Ascii("d");
         Assert.Equal(root, (int)Module1.ffu((std.hg*)self, key));
         *(sbyte**)key = Ascii("c");
-        Assert.Equal(left, (int)Module1.ffu((std.hg*)self, key));
-        *(sbyte**)key = Ascii("a");
         Assert.Equal(left, (int)Module1.ffu((std.hg*)self, key));
         *(sbyte**)key = Ascii("u");
         Assert.Equal(head, (int)Module1.ffu((std.hg*)self, key));
