@@ -35,6 +35,16 @@ public unsafe class ModuleTests
         list[1]++;
     }
 
+    // After a move-assignment, self holds right's former head and count, and right holds self's
+    // former head with a count of 0.
+    static void AssertMoved(int* self, int* right, int selfHead, int rightHead, int count)
+    {
+        Assert.Equal(rightHead, self[0]);
+        Assert.Equal(count, self[1]);
+        Assert.Equal(selfHead, right[0]);
+        Assert.Equal(0, right[1]);
+    }
+
     static int TreeNode(sbyte* key, int parent, int head)
     {
         int* node = (int*)Module1.fff(null, 1);
@@ -194,10 +204,7 @@ public unsafe class ModuleTests
         Assert.True(Module1.eqc((std.fd*)self, (std.fd*)self) == (std.fd*)self);
         Assert.Equal(2, self[1]);
         Module1.eqc((std.fd*)self, (std.fd*)right);
-        Assert.Equal(rightHead, self[0]);
-        Assert.Equal(1, self[1]);
-        Assert.Equal(selfHead, right[0]);
-        Assert.Equal(0, right[1]);
+        AssertMoved(self, right, selfHead, rightHead, 1);
         Assert.Equal(selfHead, ((int*)selfHead)[0]);
         alarm = (DavAlarmsCRATO*)(((int*)self[0])[0] + 8);
         Assert.Equal(5, Module1.eug(alarm));
@@ -220,10 +227,10 @@ public unsafe class ModuleTests
         Append(right, node);
         Module1.ewy((DavAlarmsOpenTO*)(node + 8), 9);
         int selfHead = self[0];
+        int rightHead = right[0];
         Module1.eqf((std.fa*)self, (std.fa*)right);
+        AssertMoved(self, right, selfHead, rightHead, 1);
         Assert.Equal(9, Module1.ewx((DavAlarmsOpenTO*)(((int*)self[0])[0] + 8)));
-        Assert.Equal(selfHead, right[0]);
-        Assert.Equal(0, right[1]);
         Assert.Equal(selfHead, ((int*)selfHead)[1]);
         Module1.eqo((std.fa*)self);
         Module1.eqi((std.fg*)self);
@@ -294,10 +301,7 @@ public unsafe class ModuleTests
         ((int*)otherHead)[2] = only;
         other[1] = 1;
         Assert.True(Module1.fex((std.hj*)self, (std.hj*)other) == (std.hj*)self);
-        Assert.Equal(otherHead, self[0]);
-        Assert.Equal(1, self[1]);
-        Assert.Equal(head, other[0]);
-        Assert.Equal(0, other[1]);
+        AssertMoved(self, other, head, otherHead, 1);
         Assert.Equal(head, ((int*)head)[1]);
         Module1.ffa((std.hj*)self);
         Assert.Equal(otherHead, ((int*)otherHead)[1]);
