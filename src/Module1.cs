@@ -9,17 +9,15 @@ unsafe partial class Module1
     /// second call fails, the imported handle stays at offset 32.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static bool emh(EncryptCRA* self, byte* pbKeyBlob2, uint dwDataLen2)
+    internal static bool emh(EncryptCRA* self, byte* pbKeyBlob, uint dwDataLen)
     {
-        int cRA;
-        uint* keyHandle;
         byte* raw = (byte*)self;
-        keyHandle = (uint*)(raw + 32);
-        cRA = CryptImportKey(*(uint*)raw, pbKeyBlob2, dwDataLen2, *(uint*)(raw + 24), 0, keyHandle);
-        if (cRA != 0)
+        uint* keyHandle = (uint*)(raw + 32);
+        int result = CryptImportKey(*(uint*)raw, pbKeyBlob, dwDataLen, *(uint*)(raw + 24), 0, keyHandle);
+        if (result != 0)
         {
-            cRA = CryptSetKeyParam(*keyHandle, 7, raw + 48, 0);
-            if (cRA != 0)
+            result = CryptSetKeyParam(*keyHandle, 7, raw + 48, 0);
+            if (result != 0)
             {
                 return true;
             }
