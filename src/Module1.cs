@@ -108,9 +108,8 @@ unsafe partial class Module1
     /// </summary>
     internal static CameraCraDAO* enu(CameraCraDAO* self, DavDatabase* db)
     {
-        CCAMERASCRA* record;
         *(int*)self = unchecked((int)db);
-        record = (CCAMERASCRA*)@new(416);
+        CCAMERASCRA* record = (CCAMERASCRA*)@new(416);
         CCAMERASCRA* ptr;
         bool constructed = false;
         try
@@ -214,8 +213,7 @@ unsafe partial class Module1
         {
             size = num;
         }
-        num = size;
-        uint raw = (uint)@new(num);
+        uint raw = (uint)@new(size);
         if (raw != 0)
         {
             // Lands 4 to 35 bytes past raw. Example: raw 0x1004 gives 0x1027 & ~31 = 0x1020, a gap
@@ -264,9 +262,8 @@ unsafe partial class Module1
     /// </summary>
     internal static CommandLogDAO* epo(CommandLogDAO* self, DavDatabase* db)
     {
-        CCOMMANDLOG* record;
         *(int*)self = unchecked((int)db);
-        record = (CCOMMANDLOG*)@new(340);
+        CCOMMANDLOG* record = (CCOMMANDLOG*)@new(340);
         CCOMMANDLOG* ptr;
         bool constructed = false;
         try
@@ -522,9 +519,8 @@ unsafe partial class Module1
     /// </summary>
     internal static DavAlarmsCRADAO* erb(DavAlarmsCRADAO* self, DavDatabase* db)
     {
-        CALARMSCRA* record;
         *(int*)self = unchecked((int)db);
-        record = (CALARMSCRA*)@new(480);
+        CALARMSCRA* record = (CALARMSCRA*)@new(480);
         CALARMSCRA* ptr;
         bool constructed = false;
         try
@@ -556,8 +552,7 @@ unsafe partial class Module1
     /// </summary>
     internal static void erw(ATL.ge* self)
     {
-        void* buffer;
-        buffer = *(void**)self;
+        void* buffer = *(void**)self;
         if (buffer != null)
         {
             free(buffer);
@@ -835,9 +830,8 @@ unsafe partial class Module1
     /// </summary>
     internal static DavAlarmsOpenDAO* euk(DavAlarmsOpenDAO* self, DavDatabase* db)
     {
-        CALARMSOPEN* record;
         *(int*)self = unchecked((int)db);
-        record = (CALARMSOPEN*)@new(472);
+        CALARMSOPEN* record = (CALARMSOPEN*)@new(472);
         CALARMSOPEN* ptr;
         bool constructed = false;
         try
@@ -987,9 +981,8 @@ unsafe partial class Module1
     /// </summary>
     internal static DavCounterDAO* exa(DavCounterDAO* self, DavDatabase* db)
     {
-        CCOUNTERS* record;
         *(int*)self = unchecked((int)db);
-        record = (CCOUNTERS*)@new(332);
+        CCOUNTERS* record = (CCOUNTERS*)@new(332);
         CCOUNTERS* ptr;
         bool constructed = false;
         try
@@ -1070,9 +1063,8 @@ unsafe partial class Module1
     /// </summary>
     internal static DavSchedulerDAO* eyl(DavSchedulerDAO* self, DavDatabase* db)
     {
-        CSCHEDULER* record;
         *(int*)self = unchecked((int)db);
-        record = (CSCHEDULER*)@new(328);
+        CSCHEDULER* record = (CSCHEDULER*)@new(328);
         CSCHEDULER* ptr;
         bool constructed = false;
         try
@@ -1104,11 +1096,9 @@ unsafe partial class Module1
     /// </summary>
     internal static sbyte* eza(std.gp* self)
     {
-        sbyte* ptr;
-        uint capacity;
-        ptr = (sbyte*)self;
-        capacity = *(uint*)((byte*)self + 20);
-        if (16 <= capacity)
+        sbyte* ptr = (sbyte*)self;
+        uint capacity = *(uint*)((byte*)self + 20);
+        if (capacity >= 16)
         {
             ptr = *(sbyte**)self;
         }
@@ -1156,10 +1146,9 @@ unsafe partial class Module1
     /// </summary>
     internal static void ezp(DavSitesDAO* self)
     {
-        CSITES* record;
         if (*((byte*)self + 8) == 0)
         {
-            record = (CSITES*)@new(576);
+            CSITES* record = (CSITES*)@new(576);
             CSITES* ptr;
             bool constructed = false;
             try
@@ -1461,19 +1450,18 @@ unsafe partial class Module1
     /// </summary>
     internal static void ffd(std.hj* self, std.hv* _Rootnode)
     {
-        std.hv* ptr;
-        ptr = _Rootnode;
+        std.hv* next = _Rootnode;
         if (*((byte*)_Rootnode + 13) == 0)
         {
             do
             {
-                ffd(self, *(std.hv**)((byte*)ptr + 8));
-                ptr = *(std.hv**)ptr;
+                ffd(self, *(std.hv**)((byte*)next + 8));
+                next = *(std.hv**)next;
                 ffm((std.hp*)((byte*)_Rootnode + 16));
                 ffl((std.hu*)self, _Rootnode);
-                _Rootnode = ptr;
+                _Rootnode = next;
             }
-            while (*((byte*)ptr + 13) == 0);
+            while (*((byte*)next + 13) == 0);
         }
     }
 
@@ -1547,10 +1535,8 @@ unsafe partial class Module1
     /// </summary>
     internal static std.ia* ffu(std.hg* self, ATL.br* _Keyval)
     {
-        std.ia* ptr;
-        std.ia* node;
-        ptr = *(std.ia**)self;
-        node = *(std.ia**)((byte*)ptr + 4);
+        std.ia* candidate = *(std.ia**)self;
+        std.ia* node = *(std.ia**)((byte*)candidate + 4);
         if (*((byte*)node + 13) == 0)
         {
             do
@@ -1563,13 +1549,13 @@ unsafe partial class Module1
                 }
                 else
                 {
-                    ptr = node;
+                    candidate = node;
                     node = *(std.ia**)node;
                 }
             }
             while (*((byte*)node + 13) == 0);
         }
-        return ptr;
+        return candidate;
     }
 
     internal static CSITES* fhj(CSITES* self, int db)
