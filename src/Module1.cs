@@ -309,24 +309,18 @@ unsafe partial class Module1
     /// </summary>
     internal static std.fd* eqc(std.fd* self, std.fd* _Right)
     {
-        int head;
-        int count;
         if (self != _Right)
         {
             eqn(self);
             eqj((std.fi*)self, (std.fj*)_Right);
-            head = *(int*)self;
+            int head = *(int*)self;
             *(int*)self = *(int*)_Right;
             *(int*)_Right = head;
-            count = *(int*)((byte*)self + 4);
+            int count = *(int*)((byte*)self + 4);
             *(int*)((byte*)self + 4) = *(int*)((byte*)_Right + 4);
             *(int*)((byte*)_Right + 4) = count;
-            return self;
         }
-        else
-        {
-            return self;
-        }
+        return self;
     }
 
     /// <summary>
@@ -334,24 +328,18 @@ unsafe partial class Module1
     /// </summary>
     internal static std.fa* eqf(std.fa* self, std.fa* _Right)
     {
-        int head;
-        int count;
         if (self != _Right)
         {
             eqo(self);
             eql((std.fl*)self, (std.fm*)_Right);
-            head = *(int*)self;
+            int head = *(int*)self;
             *(int*)self = *(int*)_Right;
             *(int*)_Right = head;
-            count = *(int*)((byte*)self + 4);
+            int count = *(int*)((byte*)self + 4);
             *(int*)((byte*)self + 4) = *(int*)((byte*)_Right + 4);
             *(int*)((byte*)_Right + 4) = count;
-            return self;
         }
-        else
-        {
-            return self;
-        }
+        return self;
     }
 
     internal static void eqh(std.ff* self)
@@ -1386,24 +1374,18 @@ unsafe partial class Module1
     /// </summary>
     internal static std.hj* fex(std.hj* self, std.hj* _Right)
     {
-        int head;
-        int count;
         if (self != _Right)
         {
             ffa(self);
             fez((std.hq*)self, (std.hu*)_Right);
-            head = *(int*)self;
+            int head = *(int*)self;
             *(int*)self = *(int*)_Right;
             *(int*)_Right = head;
-            count = *(int*)((byte*)self + 4);
+            int count = *(int*)((byte*)self + 4);
             *(int*)((byte*)self + 4) = *(int*)((byte*)_Right + 4);
             *(int*)((byte*)_Right + 4) = count;
-            return self;
         }
-        else
-        {
-            return self;
-        }
+        return self;
     }
 
     /// <summary>
