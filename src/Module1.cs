@@ -191,7 +191,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.er*)ptr;
     }
@@ -219,8 +219,8 @@ unsafe partial class Module1
             // Lands 4 to 35 bytes past raw. Example: raw 0x1004 gives 0x1027 & ~31 = 0x1020, a gap
             // of 28; a raw value of 28 mod 32 gives the minimum gap of 4. The real start is stored
             // just below, so it can be read back from aligned - 4 when the block is freed.
-            uint aligned = unchecked(raw + 35) & 4294967264u;
-            *(int*)(aligned - 4) = unchecked((int)raw);
+            uint aligned = unchecked(raw + 35) & ~31u;
+            *(uint*)(aligned - 4) = raw;
             return (void*)aligned;
         }
         // Reached only when the allocation returned zero.
@@ -230,7 +230,7 @@ unsafe partial class Module1
 
     internal static void* eox(uint nSize)
     {
-        return (void*)@new(nSize);
+        return @new(nSize);
     }
 
     internal static CRuntimeClass* epa()
@@ -473,7 +473,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.fh*)ptr;
     }
@@ -497,7 +497,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.fk*)ptr;
     }
@@ -1095,7 +1095,7 @@ unsafe partial class Module1
 
     internal static uint eze(std.gp* self)
     {
-        return 2147483647;
+        return int.MaxValue;
     }
 
     internal static void ezk(std.gs._Bxty* self)
@@ -1220,7 +1220,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.gz*)ptr;
     }
@@ -1466,7 +1466,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.hv*)ptr;
     }
@@ -1506,7 +1506,7 @@ unsafe partial class Module1
         }
         else
         {
-            ptr = (void*)@new(size);
+            ptr = @new(size);
         }
         return (std.ia*)ptr;
     }
