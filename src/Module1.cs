@@ -50,7 +50,7 @@ unsafe partial class Module1
     internal static CALARMSCRA* enb(CALARMSCRA* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
@@ -97,7 +97,7 @@ unsafe partial class Module1
     internal static CALARMSOPEN* enn(CALARMSOPEN* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
@@ -108,7 +108,7 @@ unsafe partial class Module1
     /// </summary>
     internal static CameraCraDAO* enu(CameraCraDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CCAMERASCRA* record = (CCAMERASCRA*)@new(416);
         CCAMERASCRA* ptr;
         bool constructed = false;
@@ -133,7 +133,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CCAMERASCRA**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -155,7 +155,7 @@ unsafe partial class Module1
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
-        *(int*)self = unchecked((int)eoq(self, 0, 0));
+        *(std.er**)self = eoq(self, 0, 0);
         return self;
     }
 
@@ -241,7 +241,7 @@ unsafe partial class Module1
     internal static CCAMERASCRA* epc(CCAMERASCRA* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
@@ -253,7 +253,7 @@ unsafe partial class Module1
     internal static CCOMMANDLOG* epj(CCOMMANDLOG* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
@@ -262,7 +262,7 @@ unsafe partial class Module1
     /// </summary>
     internal static CommandLogDAO* epo(CommandLogDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CCOMMANDLOG* record = (CCOMMANDLOG*)@new(340);
         CCOMMANDLOG* ptr;
         bool constructed = false;
@@ -285,7 +285,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CCOMMANDLOG**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -374,8 +374,8 @@ unsafe partial class Module1
     {
         std.fh* head = *(std.fh**)self;
         std.fh* node = *(std.fh**)head;
-        *(int*)head = unchecked((int)head);
-        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(std.fh**)head = head;
+        *(std.fh**)((byte*)head + 4) = head;
         *(int*)((byte*)self + 4) = 0;
         while (node != head)
         {
@@ -389,8 +389,8 @@ unsafe partial class Module1
     {
         std.fk* head = *(std.fk**)self;
         std.fk* node = *(std.fk**)head;
-        *(int*)head = unchecked((int)head);
-        *(int*)((byte*)head + 4) = unchecked((int)head);
+        *(std.fk**)head = head;
+        *(std.fk**)((byte*)head + 4) = head;
         *(int*)((byte*)self + 4) = 0;
         while (node != head)
         {
@@ -407,7 +407,7 @@ unsafe partial class Module1
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
-        *(int*)self = unchecked((int)eqt(self, 0, 0));
+        *(std.fh**)self = eqt(self, 0, 0);
         return self;
     }
 
@@ -425,7 +425,7 @@ unsafe partial class Module1
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
-        *(int*)self = unchecked((int)equ(self, 0, 0));
+        *(std.fk**)self = equ(self, 0, 0);
         return self;
     }
 
@@ -507,7 +507,7 @@ unsafe partial class Module1
     /// </summary>
     internal static DavAlarmsCRADAO* erb(DavAlarmsCRADAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CALARMSCRA* record = (CALARMSCRA*)@new(480);
         CALARMSCRA* ptr;
         bool constructed = false;
@@ -530,7 +530,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CALARMSCRA**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -573,12 +573,12 @@ unsafe partial class Module1
                     newSize = growBy;
                 }
                 void* buffer = calloc(newSize, 4);
-                *(int*)self = unchecked((int)buffer);
+                *(void**)self = buffer;
                 if (buffer == null)
                 {
                     return false;
                 }
-                *(int*)(raw + 8) = unchecked((int)newSize);
+                *(uint*)(raw + 8) = newSize;
             }
             else
             {
@@ -621,8 +621,8 @@ unsafe partial class Module1
                     case 0:
                     case 80:
                         free(*(void**)self);
-                        *(int*)self = unchecked((int)buffer);
-                        *(int*)(raw + 8) = unchecked((int)newSize);
+                        *(void**)self = buffer;
+                        *(uint*)(raw + 8) = newSize;
                         break;
                     // 12 maps to a memory exception and any other code to an invalid-argument
                     // exception. Both throw before the buffer fields change.
@@ -818,7 +818,7 @@ unsafe partial class Module1
     /// </summary>
     internal static DavAlarmsOpenDAO* euk(DavAlarmsOpenDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CALARMSOPEN* record = (CALARMSOPEN*)@new(472);
         CALARMSOPEN* ptr;
         bool constructed = false;
@@ -841,7 +841,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CALARMSOPEN**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -969,7 +969,7 @@ unsafe partial class Module1
     /// </summary>
     internal static DavCounterDAO* exa(DavCounterDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CCOUNTERS* record = (CCOUNTERS*)@new(332);
         CCOUNTERS* ptr;
         bool constructed = false;
@@ -992,7 +992,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CCOUNTERS**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -1051,7 +1051,7 @@ unsafe partial class Module1
     /// </summary>
     internal static DavSchedulerDAO* eyl(DavSchedulerDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         CSCHEDULER* record = (CSCHEDULER*)@new(328);
         CSCHEDULER* ptr;
         bool constructed = false;
@@ -1074,7 +1074,7 @@ unsafe partial class Module1
                 ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
             }
         }
-        *(int*)((byte*)self + 4) = unchecked((int)ptr);
+        *(CSCHEDULER**)((byte*)self + 4) = ptr;
         return self;
     }
 
@@ -1122,7 +1122,7 @@ unsafe partial class Module1
     /// </summary>
     internal static DavSitesDAO* ezn(DavSitesDAO* self, DavDatabase* db)
     {
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         *((sbyte*)self + 8) = 0;
         return self;
     }
@@ -1158,7 +1158,7 @@ unsafe partial class Module1
                     ___CxxCallUnwindDelDtor((delegate*<void*, void>)(&enk), record);
                 }
             }
-            *(int*)((byte*)self + 4) = unchecked((int)ptr);
+            *(CSITES**)((byte*)self + 4) = ptr;
             *((sbyte*)self + 8) = 1;
         }
     }
@@ -1180,7 +1180,7 @@ unsafe partial class Module1
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
-        *(int*)self = unchecked((int)fat(self, 0, 0));
+        *(std.gz**)self = fat(self, 0, 0);
         return self;
     }
 
@@ -1357,7 +1357,7 @@ unsafe partial class Module1
     internal static MachinesDAO* fdy(MachinesDAO* self, DavDatabase* db)
     {
         *((sbyte*)self + 8) = 0;
-        *(int*)self = unchecked((int)db);
+        *(DavDatabase**)self = db;
         return self;
     }
 
@@ -1395,7 +1395,7 @@ unsafe partial class Module1
     {
         *(int*)self = 0;
         *(int*)((byte*)self + 4) = 0;
-        *(int*)self = unchecked((int)ffc((std.hq*)self));
+        *(std.hv**)self = ffc((std.hq*)self);
         return self;
     }
 
@@ -1407,18 +1407,18 @@ unsafe partial class Module1
     {
         std.hv* head = *(std.hv**)self;
         ffd(self, *(std.hv**)((byte*)head + 4));
-        *(int*)head = unchecked((int)head);
-        *(int*)((byte*)head + 4) = unchecked((int)head);
-        *(int*)((byte*)head + 8) = unchecked((int)head);
+        *(std.hv**)head = head;
+        *(std.hv**)((byte*)head + 4) = head;
+        *(std.hv**)((byte*)head + 8) = head;
         *(int*)((byte*)self + 4) = 0;
     }
 
     internal static std.hv* ffc(std.hq* self)
     {
         std.hv* head = fff((std.hu*)self, 1);
-        *(int*)head = unchecked((int)head);
-        *(int*)((byte*)head + 4) = unchecked((int)head);
-        *(int*)((byte*)head + 8) = unchecked((int)head);
+        *(std.hv**)head = head;
+        *(std.hv**)((byte*)head + 4) = head;
+        *(std.hv**)((byte*)head + 8) = head;
         *((byte*)head + 12) = 1;
         *((byte*)head + 13) = 1;
         return head;
@@ -1473,7 +1473,7 @@ unsafe partial class Module1
 
     internal static std.hw* ffi(std.hw* self, std.hv* _Pnode, std.hs* _Plist)
     {
-        *(int*)self = unchecked((int)_Pnode);
+        *(std.hv**)self = _Pnode;
         return self;
     }
 
@@ -1543,21 +1543,21 @@ unsafe partial class Module1
     internal static CSITES* fhj(CSITES* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
     internal static CCOUNTERS* flf(CCOUNTERS* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
     internal static CSCHEDULER* flt(CSCHEDULER* self, int db)
     {
         *(int*)((byte*)self + 4) = 0;
-        *(int*)((byte*)self + 8) = unchecked((int)exl((DavDatabase*)db));
+        *(CDatabase**)((byte*)self + 8) = exl((DavDatabase*)db);
         return self;
     }
 
