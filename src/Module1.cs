@@ -202,16 +202,16 @@ unsafe partial class Module1
     /// </summary>
     internal static void* eow(uint _Bytes)
     {
-        uint num = unchecked(_Bytes + 35);
+        uint padded = unchecked(_Bytes + 35);
         uint size;
         // If adding 35 wraps, uint.MaxValue is requested rather than a tiny block.
-        if (num <= _Bytes)
+        if (padded <= _Bytes)
         {
             size = uint.MaxValue;
         }
         else
         {
-            size = num;
+            size = padded;
         }
         uint raw = (uint)@new(size);
         if (raw != 0)
