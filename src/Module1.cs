@@ -1437,8 +1437,8 @@ unsafe partial class Module1
         {
             do
             {
-                ffd(self, *(std.hv**)((byte*)next + 8));
-                next = *(std.hv**)next;
+                ffd(self, *(std.hv**)((byte*)_Rootnode + 8));
+                next = *(std.hv**)_Rootnode;
                 ffm((std.hp*)((byte*)_Rootnode + 16));
                 ffl((std.hu*)self, _Rootnode);
                 _Rootnode = next;
